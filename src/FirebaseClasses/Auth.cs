@@ -3,10 +3,8 @@ using UnityEngine;
 using Firebase;
 using Firebase.Unity.Editor;
 using Firebase.Auth;
-using UnityEngine.SceneManagement;
 using Facebook.Unity;
 using System;
-using Google;
 using UnityEngine.UI;
 using GooglePlayGames;
 
