@@ -42,6 +42,7 @@ public class PulsingNeonGlow : MonoBehaviour
             mr = GetComponent<MeshRenderer>();
             m  = new Material(mr.material);
             mr.material = m; 
+            originalColor = m.GetColor("_TintColor");
         }
         else if (type == TYPE.IMAGE)
         {

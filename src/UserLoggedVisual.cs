@@ -26,6 +26,7 @@ public class UserLoggedVisual : MonoBehaviour
 
 
         Debug.Log("DOWNLOAD IMAGE ... coroutine");
+        StartCoroutine(DownloadImage(img_url));
     }
 
     IEnumerator DownloadImage(String url)

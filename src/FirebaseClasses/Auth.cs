@@ -338,8 +338,8 @@ namespace FirebaseClasses
 
         public void FirebaseGoogleAuth()
 	    {
-            // Needs Play Games to be signed in already. Otherwise nothing happens: no spinner, no
-            // event, buttons unchanged.
+            // Needs Play Games to be signed in. Otherwise it signs in to Play Games first and comes
+            // back here through GooglePlayServices_OnLoginDone.
             if (Social.localUser.authenticated)
             {
                 loading_icon_spinner.SetActive(true);
@@ -391,7 +391,8 @@ namespace FirebaseClasses
 			}
             else
             {
-				
+				gpm.OnLoginDone += GooglePlayServices_OnLoginDone;
+				gpm.SignIn();
             }
         }
 		/// <summary>
@@ -430,6 +431,7 @@ namespace FirebaseClasses
                 // Init auto-signs in a guest only when this key exists, so it must be saved
                 // together with the type.
                 PlayerPrefs.SetString(LAST_AUTH_GUEST_PREV_ID, newUser.UserId);
+                guest_id = newUser.UserId;
 				PlayerPrefs.Save ();
 				loggedType = LoginType.GUEST;
 

@@ -131,7 +131,7 @@ namespace UnityEngine
 
     public class TextMesh : Component
     {
-        public string text;
+        public string text = "";
     }
 
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
@@ -160,10 +160,12 @@ namespace UnityEngine
     public class WWW
     {
         readonly Task<byte[]> download;
+        readonly string fileName;
 
         public WWW(string url)
         {
             var uri = new Uri(url);
+            fileName = Path.GetFileName(uri.LocalPath);
             download = uri.IsFile ? Task.Run(() => File.ReadAllBytes(uri.LocalPath)) : Fetch(uri);
         }
 
@@ -181,7 +183,7 @@ namespace UnityEngine
             {
                 byte[] data = download.Status == TaskStatus.RanToCompletion ? download.Result : new byte[0];
                 bool png = data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G';
-                return png ? new Texture2D(BigEndian(data, 16), BigEndian(data, 20)) : new Texture2D(8, 8);
+                return new Texture2D(png ? BigEndian(data, 16) : 8, png ? BigEndian(data, 20) : 8) { name = fileName };
             }
         }
 

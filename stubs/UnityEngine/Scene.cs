@@ -116,6 +116,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
+        public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 
         /// <summary>This object and its descendants that are active, the root first.</summary>
         public T[] GetComponentsInChildren<T>()
@@ -184,7 +185,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsNotSerialized) continue;
+                    if ((field.Attributes & FieldAttributes.NotSerialized) != 0) continue;
                     object value = field.GetValue(source);
                     if (value is Object o && !ReferenceEquals(o, null) && map.TryGetValue(o, out Object mapped)) value = mapped;
                     field.SetValue(this, value);
