@@ -83,14 +83,13 @@ public static class SceneBuilder
         EnvManager env = managers.GetComponent<EnvManager>();
         managers.GetComponent<HUDFPS>().showHUD = true;
 
-        // Camera: yaw and pitch pivots around the owner, which the views move; its child 0 is the camera.
-        GameObject yaw = Make("yaw_object", null);
-        GameObject pitch = Make("pitch_object", yaw);
-        main.mainCameraOwner = Make("mainCameraOwner", pitch, typeof(FromTo), typeof(CameraController));
-        CameraController orbit = main.mainCameraOwner.GetComponent<CameraController>();
-        orbit.yaw_object = yaw;
-        orbit.pitch_object = pitch;
+        // Camera: the views move the owner, which turns for the orbit's yaw; its child 0, the camera,
+        // turns for the pitch.
+        main.mainCameraOwner = Make("mainCameraOwner", null, typeof(FromTo), typeof(CameraController));
         GameObject camera = Make("main_camera", main.mainCameraOwner, typeof(FromTo), typeof(Shake), typeof(AudioListener), typeof(PostProcessingBehaviour));
+        CameraController orbit = main.mainCameraOwner.GetComponent<CameraController>();
+        orbit.yaw_object = main.mainCameraOwner;
+        orbit.pitch_object = camera;
         camera.transform.localPosition = new Vector3(0f, 0f, -2.77f);
         settings.audioListener = camera.GetComponent<AudioListener>();
         settings.post_proc = camera.GetComponent<PostProcessingBehaviour>();

@@ -64,6 +64,18 @@ sealed class Launch
         return assembly.GetType(type).GetMethod(method).Invoke(null, args);
     }
 
+    /// <summary>The component of that type on the first scene object of that name.</summary>
+    public dynamic Component(string objectName, string typeName)
+    {
+        foreach (object go in (System.Collections.IEnumerable)Static("UnityEngine.Engine", "SceneObjects"))
+        {
+            if ((string)((dynamic)go).name != objectName) continue;
+            Type type = context.Assemblies.Select(a => a.GetType(typeName)).First(t => t != null);
+            return go.GetType().GetMethod("GetComponent").MakeGenericMethod(type).Invoke(go, null);
+        }
+        return null;
+    }
+
     public string File(string name) { return System.IO.File.ReadAllText(Path.Combine(Save, name)); }
 
     string Captured(Action action)

@@ -166,7 +166,19 @@ namespace UnityEngine
         {
             var uri = new Uri(url);
             fileName = Path.GetFileName(uri.LocalPath);
-            download = uri.IsFile ? Task.Run(() => File.ReadAllBytes(uri.LocalPath)) : Fetch(uri);
+            download = uri.IsFile ? Read(uri.LocalPath) : Fetch(uri);
+        }
+
+        static Task<byte[]> Read(string path)
+        {
+            try
+            {
+                return Task.FromResult(File.ReadAllBytes(path));
+            }
+            catch (IOException e)
+            {
+                return Task.FromException<byte[]>(e);
+            }
         }
 
         static async Task<byte[]> Fetch(Uri uri)
