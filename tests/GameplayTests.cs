@@ -51,6 +51,20 @@ public class GameplayTests
     }
 
     [Fact]
+    public void OnlineSpinSavesBestAndCoinsToTheRecord()
+    {
+        var launch = new Launch(Launch.NewSave());
+        string shown = launch.Do("frames 2\ntap auth_guest_button\nframes 6\n" + Spin + "\nframes 400\nshow");
+        int rounds = Number(shown, "text_mesh_bestrounds");
+        Assert.True(rounds > 0);
+        JToken record = LoginTests.Record(launch, LoginTests.UserId(launch));
+        Assert.Equal(rounds.ToString(), (string)record["GameData"]["HighScore"]);
+        Assert.Equal(rounds.ToString(), (string)record["GameData"]["Cash"]);
+        launch.Stop();
+        Assert.Null(JObject.Parse(launch.File("playerprefs.json"))["best_score"]);
+    }
+
+    [Fact]
     public void CoinsCountUpOverOneSecond()
     {
         var launch = new Launch(WithPrefs("{\"cash\": \"0\"}"));

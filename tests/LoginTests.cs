@@ -50,6 +50,7 @@ public class LoginTests
         string id = UserId(launch);
         Assert.DoesNotContain("login_text", shown);
         Assert.Contains("text \"GUEST-" + id + "\"", shown);
+        Assert.Contains("frame: fill 1 colour RGBA(0.631, 0.596, 0.690, 0.000)", shown);
         Assert.Contains("text_mesh_fidget_info_name: \"Name: fid001\"", shown);
         JToken record = Record(launch, id);
         Assert.Equal("AS_GUEST", (string)record["UserData"]["Provider"]);
