@@ -77,6 +77,14 @@ public class GameplayTests
     }
 
     [Fact]
+    public void InTheEditorTheMouseSpinsTheSpinner()
+    {
+        Launch launch = Launch.Play(Launch.NewSave(), "frames 2\ntap auth_none_button\nframes 2\n" + Spin + "\nframes 20\nshow", "--editor");
+        Assert.Contains("[analytics] user_event user_gameplay=spinned", launch.Output);
+        Assert.True(Number(launch.Output, "text_mesh_rounds") > 0);
+    }
+
+    [Fact]
     public void SwipeAboveTheBottomBandDoesNothing()
     {
         Launch launch = Launch.Play(Launch.NewSave(), "frames 2\ntap auth_none_button\nframes 2\nswipe 100 900 1000 900 6\nframes 20\nshow");

@@ -45,6 +45,8 @@ public class LoginTests
         Assert.Contains("loading_icon_spinner: fill", signingIn);
         Assert.Contains("login_text: \"Login with AS GUEST\"", signingIn);
         foreach (string button in loginButtons) Assert.Contains(button + ": button (disabled)", signingIn);
+        Assert.Equal("tap auth_none_button: cannot be tapped, the button is disabled\n", launch.Do("tap auth_none_button"));
+        Assert.Equal("tap buy_cash_button: cannot be tapped, it is not active\n", launch.Do("tap buy_cash_button"));
 
         string shown = launch.Do("frames 4\nshow\nshow userName");
         string id = UserId(launch);
