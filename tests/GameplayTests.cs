@@ -41,7 +41,7 @@ public class GameplayTests
         string counting = launch.Do("frames 29\nshow");
         Assert.Equal(rounds, Number(counting, "coins"));
         launch.Stop();
-        JObject games = JObject.Parse(launch.File("playgames.json"));
+        JObject games = launch.Json("playgames.json");
         Assert.Equal(rounds, (int)games["Leaderboards"]["LEADERBOARD_ID"]);
         Assert.Contains("ACHIEVEMENT_ID_1", (string)games["Achievements"].ToString());
 
@@ -61,7 +61,7 @@ public class GameplayTests
         Assert.Equal(rounds.ToString(), (string)record["GameData"]["HighScore"]);
         Assert.Equal(rounds.ToString(), (string)record["GameData"]["Cash"]);
         launch.Stop();
-        Assert.Null(JObject.Parse(launch.File("playerprefs.json"))["best_score"]);
+        Assert.Null(launch.Json("playerprefs.json")["best_score"]);
     }
 
     [Fact]
@@ -150,7 +150,7 @@ public class GameplayTests
         Assert.Contains("text_mesh_fidget_info_name: \"Name: fid009\"", locked);
         Assert.Contains("buy_iap_button: button", locked);
         Assert.DoesNotContain("finger_text_tutorial", locked);
-        Assert.Equal(1, (int)JObject.Parse(launch.File("playerprefs.json"))["selecter_spinner_index"]);
+        Assert.Equal(1, (int)launch.Json("playerprefs.json")["selecter_spinner_index"]);
         Assert.Equal("fid002", (string)LoginTests.Record(launch, id)["GameData"]["SelectedFidget"]);
     }
 
@@ -174,7 +174,7 @@ public class GameplayTests
         Assert.DoesNotContain("buy_cash_button", bought);
         Assert.Contains("finger_text_tutorial", bought);
         rich.Stop();
-        Assert.Equal("OWNED", (string)JObject.Parse(rich.File("playerprefs.json"))["fid002"]);
+        Assert.Equal("OWNED", (string)rich.Json("playerprefs.json")["fid002"]);
         JToken record = LoginTests.Record(rich, LoginTests.UserId(rich));
         Assert.Equal("fid002", (string)record["GameData"]["FidgetsOwned"]);
         Assert.Equal("fid002", (string)record["GameData"]["SelectedFidget"]);
@@ -195,7 +195,7 @@ public class GameplayTests
         Assert.Contains("[store] fid009: paid", paid);
         Assert.DoesNotContain("buy_iap_button", paid);
         launch.Stop();
-        Assert.Equal("OWNED", (string)JObject.Parse(launch.File("playerprefs.json"))["fid009"]);
+        Assert.Equal("OWNED", (string)launch.Json("playerprefs.json")["fid009"]);
         Assert.Equal("fid009", (string)LoginTests.Record(launch, LoginTests.UserId(launch))["GameData"]["FidgetsOwned"]);
     }
 
@@ -247,7 +247,7 @@ public class GameplayTests
         Assert.Contains("AudioOFF: active True", muted);
         Assert.Contains("AudioON: active False (self False)", muted);
         launch.Stop();
-        Assert.Equal(0, (int)JObject.Parse(launch.File("playerprefs.json"))["graphics_quality_level"]);
+        Assert.Equal(0, (int)launch.Json("playerprefs.json")["graphics_quality_level"]);
     }
 
     [Fact]
@@ -263,7 +263,7 @@ public class GameplayTests
         Assert.Contains("material ground_wood_high", next);
         Assert.Contains("ground_carpet: active False", next);
         launch.Stop();
-        Assert.Equal(0, (int)JObject.Parse(launch.File("playerprefs.json"))["current_env"]);
+        Assert.Equal(0, (int)launch.Json("playerprefs.json")["current_env"]);
     }
 
     [Fact]

@@ -78,6 +78,8 @@ sealed class Launch
 
     public string File(string name) { return System.IO.File.ReadAllText(Path.Combine(Save, name)); }
 
+    public Newtonsoft.Json.Linq.JObject Json(string name) { return Newtonsoft.Json.Linq.JObject.Parse(File(name)); }
+
     string Captured(Action action)
     {
         TextWriter output = Console.Out, error = Console.Error;

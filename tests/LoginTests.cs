@@ -10,12 +10,12 @@ public class LoginTests
 
     internal static JToken Record(Launch launch, string userId)
     {
-        return JObject.Parse(launch.File("database.json"))["Users"][userId];
+        return launch.Json("database.json")["Users"][userId];
     }
 
     internal static string UserId(Launch launch)
     {
-        return (string)JObject.Parse(launch.File("firebase_auth.json"))["UserId"];
+        return (string)launch.Json("firebase_auth.json")["UserId"];
     }
 
     [Fact]
