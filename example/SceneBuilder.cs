@@ -86,7 +86,7 @@ public static class SceneBuilder
         // Camera: the views move the owner, which turns for the orbit's yaw; its child 0, the camera,
         // turns for the pitch.
         main.mainCameraOwner = Make("mainCameraOwner", null, typeof(FromTo), typeof(CameraController));
-        GameObject camera = Make("main_camera", main.mainCameraOwner, typeof(FromTo), typeof(Shake), typeof(AudioListener), typeof(PostProcessingBehaviour));
+        GameObject camera = Make("pitch_object", main.mainCameraOwner, typeof(FromTo), typeof(Shake), typeof(AudioListener), typeof(PostProcessingBehaviour));
         CameraController orbit = main.mainCameraOwner.GetComponent<CameraController>();
         orbit.yaw_object = main.mainCameraOwner;
         orbit.pitch_object = camera;

@@ -36,7 +36,7 @@ public class ComponentTests
         string home = launch.Do("frames 50\nshow mainCameraOwner\nshow homeWall\nshow home_panel\nshow gameplay_canvas\nshow");
         Assert.False(mover.IsScrolling());
         Assert.Contains("position (-1.50, 24.80, -74.90) rotation (352.70, 182.01, 0.00)", home);
-        Assert.Contains("CameraController: yaw_object mainCameraOwner, pitch_object main_camera, enabled False", home);
+        Assert.Contains("CameraController: yaw_object mainCameraOwner, pitch_object pitch_object, enabled False", home);
         Assert.Contains("_Color RGBA(1.000, 1.000, 1.000, 1.000)", home);
         Assert.Contains("home_panel: active True", home);
         Assert.Contains("share_button: button", home);
@@ -59,7 +59,7 @@ public class ComponentTests
         Launch launch = Started();
         string turned = launch.Do("swipe 500 1000 700 1000 10\nshow mainCameraOwner");
         Assert.Equal(18f, Values(turned, "rotation")[1], 2);
-        string pitched = launch.Do("swipe 500 1600 500 600 10\nshow main_camera");
+        string pitched = launch.Do("swipe 500 1600 500 600 10\nshow pitch_object");
         Assert.Equal(60f, Values(pitched, "rotation")[0], 2);
         Assert.Contains("text_mesh_rounds: \"Rounds 0\"", launch.Do("show"));
 
@@ -74,10 +74,10 @@ public class ComponentTests
     public void ShakeMovesTheCameraAndBringsItBackToRest()
     {
         Launch launch = Started();
-        string shaking = launch.Do("key Q\nshow main_camera");
+        string shaking = launch.Do("key Q\nshow pitch_object");
         Assert.Contains("shake 4.8", shaking);
         Assert.NotEqual("(0.00, 0.00, -2.77)", Regex.Match(shaking, @"position (\([^)]*\))").Groups[1].Value);
-        Assert.Contains("position (0.00, 0.00, -2.77)", launch.Do("frames 40\nshow main_camera"));
+        Assert.Contains("position (0.00, 0.00, -2.77)", launch.Do("frames 40\nshow pitch_object"));
     }
 
     [Fact]

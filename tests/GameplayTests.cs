@@ -122,7 +122,7 @@ public class GameplayTests
         float before = swipe.omega_0;
         launch.Do("tap nos_button\ntap nos_button\nframes 3");
         Assert.Contains("nos_active: active True", launch.Do("show nos_active"));
-        Assert.Contains("Shake: shakeStrength 0.1", launch.Do("frames 5\nshow main_camera"));
+        Assert.Contains("Shake: shakeStrength 0.1", launch.Do("frames 5\nshow pitch_object"));
         Assert.True((float)swipe.omega_0 > before);
     }
 
@@ -230,11 +230,11 @@ public class GameplayTests
     public void SettingsSwitchQualityAsTheHandlersDoAndToggleSound()
     {
         var launch = new Launch(WithPrefs("{\"graphics_quality_level\": 3}"));
-        string ultra = launch.Do("frames 2\nshow main_camera\nshow UltraImage");
+        string ultra = launch.Do("frames 2\nshow pitch_object\nshow UltraImage");
         Assert.Contains("PostProcessingBehaviour: enabled True", ultra);
         Assert.Contains("UltraImage: active False (self True)", ultra);
 
-        string low = launch.Do("tap home_button\nframes 2\ntap quality_low_button\nshow HighImage\nshow main_camera\nshow ground_wood");
+        string low = launch.Do("tap home_button\nframes 2\ntap quality_low_button\nshow HighImage\nshow pitch_object\nshow ground_wood");
         Assert.Contains("HighImage: active True", low);
         Assert.Contains("PostProcessingBehaviour: enabled False", low);
         Assert.Contains("material ground_wood_high", low);
@@ -242,7 +242,7 @@ public class GameplayTests
         Assert.Contains("LowImage: active True", high);
         Assert.Contains("material ground_wood_low", high);
 
-        string muted = launch.Do("tap sound_button\nshow main_camera\nshow AudioOFF\nshow AudioON");
+        string muted = launch.Do("tap sound_button\nshow pitch_object\nshow AudioOFF\nshow AudioON");
         Assert.Contains("AudioListener: enabled False", muted);
         Assert.Contains("AudioOFF: active True", muted);
         Assert.Contains("AudioON: active False (self False)", muted);

@@ -21,7 +21,7 @@ public class LoginTests
     [Fact]
     public void FirstLaunchRestoresSettingsAndShowsTheLoginChoice()
     {
-        Launch launch = Launch.Play(Launch.NewSave(), "frames 2\nshow\nshow main_camera\nshow ground_wood\nshow social_auth_panel\nshow LowImage\nshow NormalImage\nshow HighImage\nshow UltraImage");
+        Launch launch = Launch.Play(Launch.NewSave(), "frames 2\nshow\nshow pitch_object\nshow ground_wood\nshow social_auth_panel\nshow LowImage\nshow NormalImage\nshow HighImage\nshow UltraImage");
         string shown = launch.Output;
         Assert.Contains("login_text: \"Select login method\"\n", shown);
         foreach (string button in loginButtons) Assert.Contains(button + ": button\n", shown);
