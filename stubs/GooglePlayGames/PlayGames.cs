@@ -111,8 +111,7 @@ namespace GooglePlayGames
         public void ReportScore(long score, string board, Action<bool> callback)
         {
             if (!user.authenticated) { callback(false); return; }
-            state.Leaderboards.TryGetValue(board, out long best);
-            if (score > best || !state.Leaderboards.ContainsKey(board))
+            if (!state.Leaderboards.TryGetValue(board, out long best) || score > best)
             {
                 state.Leaderboards[board] = score;
                 Save();

@@ -98,14 +98,18 @@ namespace UnityEngine
                 if (Live(c) && awoken.Add(c)) Call(c, "Awake");
             foreach (Component c in components)
                 if (Live(c) && Enabled(c) && started.Add(c)) Call(c, "Start");
-            foreach (Component c in components)
-                if (Live(c) && Enabled(c) && started.Contains(c)) Call(c, "Update");
+            Call(components, "Update");
             StepCoroutines();
-            foreach (Component c in components)
-                if (Live(c) && Enabled(c) && started.Contains(c)) Call(c, "LateUpdate");
+            Call(components, "LateUpdate");
             labels.Clear();
+            Call(components, "OnGUI");
+        }
+
+        /// <summary>Calls the method on each started component that is still live and enabled.</summary>
+        static void Call(List<Component> components, string name)
+        {
             foreach (Component c in components)
-                if (Live(c) && Enabled(c) && started.Contains(c)) Call(c, "OnGUI");
+                if (Live(c) && Enabled(c) && started.Contains(c)) Call(c, name);
         }
 
         static bool Live(Component c) { return !c.destroyed && c.gameObject.activeInHierarchy; }
