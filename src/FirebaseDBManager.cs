@@ -26,8 +26,7 @@ public class FirebaseDBManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Raised only when the read task faults. A failed first-time write only logs and raises
-    /// nothing.
+    /// Raised when the read task faults, or when the first-time write fails.
     /// </summary>
     public event EventHandler OnDataErrorReceived;
 
@@ -160,9 +159,11 @@ public class FirebaseDBManager : MonoBehaviour
 
                             this.userNode.UserData.GameVersion = dbg_game_version;
 
-                            // if the running game version is newer than the stored one,
-                            // update the value
-                            if (int.Parse(GameSettings.game_version) > int.Parse(this.userNode.UserData.GameVersion))
+                            // if the running game version is newer than the stored one, or the
+                            // stored one is missing or not a number, update the value
+                            int stored_version;
+                            if (!int.TryParse(this.userNode.UserData.GameVersion, out stored_version) ||
+                                int.Parse(GameSettings.game_version) > stored_version)
                             {
                                 this.userNode.UserData.GameVersion = GameSettings.game_version;
                             }
@@ -264,9 +265,9 @@ public class FirebaseDBManager : MonoBehaviour
                 .Child(auth_userID)
                 .SetRawJsonValueAsync(uNode).ContinueWith(t => {
 
-                    // IsCompleted is also true for canceled and faulted tasks. So a failed write
-                    // still logs "added" and raises OnDataReceived.
-                    if (t.IsCompleted)
+                    // IsCompleted is also true for canceled and faulted tasks, so a failed write
+                    // raises OnDataErrorReceived instead.
+                    if (t.IsCompleted && !t.IsCanceled && !t.IsFaulted)
                     {
                         Debug.Log(" ------ > USER ADDED IN FIREBASE DATABASE! ");
                         DataReceived(EventArgs.Empty);
@@ -275,11 +276,13 @@ public class FirebaseDBManager : MonoBehaviour
                     if (t.IsCanceled)
                     {
                         Debug.Log(" ------ > task canceled! ");
+                        DataErrorReceived(EventArgs.Empty);
                     }
 
                     if (t.IsFaulted)
                     {
                         Debug.Log(" ------ > task faulted! ");
+                        DataErrorReceived(EventArgs.Empty);
                     }
 
                 });

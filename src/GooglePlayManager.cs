@@ -91,10 +91,10 @@ public class GooglePlayManager {
     /// <summary>
     /// Signin the user to Google Play Game Services.
     /// </summary>
-    public void SignIn()
+    public void SignIn(Action signedIn = null)
 	{
         // Authentication is asynchronous. isSignin stays false until the callback runs, and
-        // OnLoginDone fires only on success.
+        // OnLoginDone and then signedIn run only on success.
         PlayGamesPlatform.Instance.Authenticate((success) =>
         {
             if (success)
@@ -102,6 +102,7 @@ public class GooglePlayManager {
                 Debug.Log("Google Play Services auth : succes");
                 isSignin = true;
                 LoginDone (EventArgs.Empty);
+                if (signedIn != null) signedIn();
             }
             else
             {
@@ -258,8 +259,8 @@ public class GooglePlayManager {
 
         if (!initialized) Init();
 
-        // SignIn is asynchronous, so the UI call right after it runs before authentication
-        // finishes.
+        // SignIn is asynchronous, so the UI is shown from its callback once authentication
+        // succeeds.
         if (Social.localUser.authenticated)
     	{
 
@@ -269,9 +270,7 @@ public class GooglePlayManager {
     	}else{
 
     		/// try to signin user again
-     		SignIn();
-
-    				Social.ShowAchievementsUI();
+     		SignIn(Social.ShowAchievementsUI);
     	}
 	}
 
@@ -284,8 +283,7 @@ public class GooglePlayManager {
 
         if (!initialized) Init();
 
-        // This follows the same pattern as ShowAchievements. The UI may be requested while the
-        // user is still not signed in.
+        // This follows the same pattern as ShowAchievements.
         if (Social.localUser.authenticated)
     	{
 
@@ -295,9 +293,7 @@ public class GooglePlayManager {
     	}else{
 
     		/// try to signin user again
-     		SignIn();
-
-    				Social.ShowLeaderboardUI();
+     		SignIn(Social.ShowLeaderboardUI);
     	}
 
 	}

@@ -134,6 +134,12 @@ public class LoginTests
         launch.Run(() => auth.SignOut());
         Assert.False(auth.IsFacebookSigned());
         Assert.Null(launch.Static("Facebook.Unity.AccessToken", "get_CurrentAccessToken"));
+        launch.Stop();
+
+        // The next launch shows the manual choice instead of signing back in.
+        Launch next = Launch.Play(launch.Save, "frames 2\nframes 5\nshow", "--facebook", "42", "Bo Chen", "bo-token");
+        Assert.Contains("login_text: \"Select login method\"", next.Output);
+        Assert.DoesNotContain("[facebook] login", next.Output);
     }
 
     [Fact]
@@ -156,7 +162,7 @@ public class LoginTests
     }
 
     [Fact]
-    public void NewerStoredVersionAsksForTheUpdate()
+    public void NewerStoredVersionAsksForTheUpdateAndAnUnreadableOneIsReplaced()
     {
         string save = Launch.NewSave();
         Launch first = Launch.Play(save, "frames 2\ntap auth_guest_button\nframes 4");
@@ -165,6 +171,11 @@ public class LoginTests
         Launch second = Launch.Play(save, "frames 6\nshow");
         Assert.Contains("panel_game_up_to_date: \"A new version", second.Output);
         Assert.Contains("panel_retreive_data_from_firebase", second.Output);
+
+        File.WriteAllText(path, File.ReadAllText(path).Replace("\"GameVersion\": \"2\"", "\"GameVersion\": \"beta\""));
+        Launch third = Launch.Play(save, "frames 6\nshow");
+        Assert.DoesNotContain("panel_retreive_data_from_firebase", third.Output);
+        Assert.Contains("text_mesh_bestrounds: \"Best 0\"", third.Output);
     }
 
     [Fact]

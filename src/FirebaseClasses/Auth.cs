@@ -168,7 +168,7 @@ namespace FirebaseClasses
 	    }
 	    /// <summary>
 	    /// auth is assigned only by the sign-in methods, so this needs an earlier sign-in attempt.
-	    /// Only the in-memory state is reset; the PlayerPrefs entry still holds the previous type.
+	    /// NONE is saved as the last type, so the next launch shows the manual choice again.
 	    /// </summary>
 	    public void SignOut()
 	    {
@@ -184,6 +184,8 @@ namespace FirebaseClasses
 		    }
 
 		    last_auth_type = LAST_AUTH_NONE;
+		    PlayerPrefs.SetString(LAST_AUTH_TYPE_STR, LAST_AUTH_NONE);
+		    PlayerPrefs.Save();
 		    loggedType = LoginType.NOTLOGIN;
 	    }
 	    public bool IsFacebookSigned()
