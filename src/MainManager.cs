@@ -329,13 +329,13 @@ public class MainManager : MonoBehaviour
 
 	public void GoOnFLOOR()
 	{
-		Vector3 pos_start = new Vector3(0f,0f,0f);
-		Vector3 pos_to    = new Vector3(0f,0f,0f); 
-		Vector3 rot_start = mainCameraOwner.transform.position;	
-		Vector3 rot_to    = mainCameraOwner.transform.rotation.eulerAngles;  
+		Vector3 pos_to    = new Vector3(0f,0f,0f);
+		Vector3 rot_to    = new Vector3(0f,0f,0f); 
+		Vector3 pos_start = mainCameraOwner.transform.position;	
+		Vector3 rot_start = mainCameraOwner.transform.rotation.eulerAngles;  
 
-		mainCameraOwner.GetComponent<FromTo>().StartMovement(rot_start, pos_start, rot_to, pos_to, 1, true, false);
-        mainCameraOwner.GetComponent<FromTo>().OnArrived += ArrivedOnHOMEWALL;
+		mainCameraOwner.GetComponent<FromTo>().StartMovement(pos_start, pos_to, rot_start, rot_to, 1, true, false);
+        mainCameraOwner.GetComponent<FromTo>().OnArrived += ArrivedOnFLOOR;
         mainCameraOwner.GetComponent<CameraController>().Reset();
 
 		homeWall.GetComponent<MaterialFadeIn>().StartFade(Color.white, Color.black, "_Color", 1, true);
@@ -355,9 +355,9 @@ public class MainManager : MonoBehaviour
 	}
 
     
-    void ArrivedOnHOMEWALL(object sender, EventArgs e)
+    void ArrivedOnFLOOR(object sender, EventArgs e)
     {
-        mainCameraOwner.GetComponent<FromTo>().OnArrived -= ArrivedOnHOMEWALL;
+        mainCameraOwner.GetComponent<FromTo>().OnArrived -= ArrivedOnFLOOR;
         mainCameraOwner.GetComponent<CameraController>().enabled = true;
         mainCameraOwner.GetComponent<CameraController>().Reset();
 
