@@ -57,9 +57,9 @@ public class FirebaseDBManager : MonoBehaviour
     public static string FDB_NODE_GAMEDATA_PLAYERLEVEL = "PlayerLevel";
     #endregion
     #region user
-    public static string FDB_NODE_GAMEDATA_EMAIL   = "Email";
-    public static string FDB_NODE_GAMEDATA_PROVIDER   = "Provider";
-    public static string FDB_NODE_GAMEDATA_USERNAME   = "UserName";
+    public static string FDB_NODE_USERDATA_EMAIL   = "Email";
+    public static string FDB_NODE_USERDATA_PROVIDER   = "Provider";
+    public static string FDB_NODE_USERDATA_USERNAME   = "UserName";
     #endregion
     public DB_UserNode userNode;
     public string auth_userID;
@@ -86,7 +86,7 @@ public class FirebaseDBManager : MonoBehaviour
     public void ReadUserData()
     {
         FirebaseDatabase.DefaultInstance
-            .GetReference("Users/"+auth_userID)
+            .GetReference(FDB_NODE_USERS + "/" + auth_userID)
             .GetValueAsync().ContinueWith(task => {
                 // A fault raises the error event and leaves userNode unchanged.
                 if (task.IsFaulted)
@@ -123,11 +123,11 @@ public class FirebaseDBManager : MonoBehaviour
                             var dbg_selFid = (string)snapshot.Child(FDB_NODE_GAMEDATA + "/" + "SelectedFidget")
                                 .GetValue(false);
 
-                            var dbg_email = (string)snapshot.Child(FDB_NODE_USERDATA + "/" + FDB_NODE_GAMEDATA_EMAIL)
+                            var dbg_email = (string)snapshot.Child(FDB_NODE_USERDATA + "/" + FDB_NODE_USERDATA_EMAIL)
                                 .GetValue(false);
-                            var dbg_provider = (string)snapshot.Child(FDB_NODE_USERDATA + "/" + FDB_NODE_GAMEDATA_PROVIDER)
+                            var dbg_provider = (string)snapshot.Child(FDB_NODE_USERDATA + "/" + FDB_NODE_USERDATA_PROVIDER)
                                 .GetValue(false);
-                            var dbg_username = (string)snapshot.Child(FDB_NODE_USERDATA + "/" + FDB_NODE_GAMEDATA_USERNAME)
+                            var dbg_username = (string)snapshot.Child(FDB_NODE_USERDATA + "/" + FDB_NODE_USERDATA_USERNAME)
                                 .GetValue(false);
                             var dbg_game_version = (string)snapshot.Child(FDB_NODE_USERDATA + "/" + "GameVersion")
                                .GetValue(false);
