@@ -4,11 +4,11 @@ public class FidgetGear : MonoBehaviour
 {
     public bool clockwise;
 
-    private swipemananger sipeman;
+    private swipemananger swipeman;
     
     void Start()
     {
-        sipeman = FindObjectOfType<swipemananger>();
+        swipeman = FindObjectOfType<swipemananger>();
     }
 
     void Update()
@@ -16,8 +16,8 @@ public class FidgetGear : MonoBehaviour
         // Turns omega/10 degrees per frame, not scaled by time: omega 50 gives 5° per frame. Needs
         // a swipemananger in the scene at Start.
         if(!clockwise)
-            transform.Rotate(0, 0, sipeman.omega / 10.0f, Space.Self); 
+            transform.Rotate(0, 0, swipeman.omega / 10.0f, Space.Self); 
         else
-            transform.Rotate(0, 0, -sipeman.omega / 10.0f, Space.Self);
+            transform.Rotate(0, 0, -swipeman.omega / 10.0f, Space.Self);
     }
 }

@@ -29,8 +29,6 @@ public class FloatingGUI : MonoBehaviour {
 			// by the pulse.
 			Vector3 scale = transform.localScale;
 
-			float factor =1f-scaleFactor.x;
-
 			if(uniform_scale)
 			{
 				start_scale = new Vector3(scale.x*(1f-scaleFactor.x*0.01f),

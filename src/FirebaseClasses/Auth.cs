@@ -218,7 +218,7 @@ namespace FirebaseClasses
 		}
 		private void InitCallback()
 		{
-			Debug.Log(("MyLog --- Facebook Init Callback"));
+			Debug.Log("MyLog --- Facebook Init Callback");
 			if (FB.IsInitialized)
 			{
 				var perms = new List<string>() { "public_profile", "email" };
@@ -228,15 +228,15 @@ namespace FirebaseClasses
 					// the text stays "Login with FACEBOOK".
 					if (loginRes.Cancelled)
 					{
-						Debug.Log(("MyLog --- Facebook LogInWithReadPermissions Cancelled"));
+						Debug.Log("MyLog --- Facebook LogInWithReadPermissions Cancelled");
 					}
 					else if (!string.IsNullOrEmpty(loginRes.Error))
 					{
-						Debug.Log(("MyLog --- Facebook LogInWithReadPermissions Error"));
+						Debug.Log("MyLog --- Facebook LogInWithReadPermissions Error");
 					}
 					else if (!string.IsNullOrEmpty(loginRes.RawResult))
 					{
-						Debug.Log(("MyLog --- Facebook LogInWithReadPermissions Success"));
+						Debug.Log("MyLog --- Facebook LogInWithReadPermissions Success");
 						// The Firebase sign-in starts only after this Graph request succeeds, so a
 						// failed profile fetch also stops the login.
 						FB.API("/me?fields=id,name,picture", HttpMethod.GET, delegate (IGraphResult res)
